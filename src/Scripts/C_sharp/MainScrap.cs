@@ -1,0 +1,6 @@
+public enum MainScrap
+{
+	SteamEngine = 0,
+	Propeller = 1,
+	WoodDeposit = 2,
+}

@@ -1,0 +1,8 @@
+public enum ScrapType
+{
+	Projectable = 0,
+	UniquePlace = 1,
+	ProjectAndPlace = 2,
+	Dropable = 3,
+	DropableAndPlace = 4,
+}
