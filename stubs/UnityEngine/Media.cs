@@ -92,9 +92,11 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, spatialBlend, time;
-		public bool isPlaying;
-		public void Play() { isPlaying = true; }
-		public void Pause() { isPlaying = false; }
+		bool playing;
+		float start;
+		public bool isPlaying => playing && Time.time - start < clip.length;
+		public void Play() { playing = true; start = Time.time; }
+		public void Pause() { playing = false; }
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{

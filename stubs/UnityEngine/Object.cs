@@ -12,8 +12,13 @@ namespace UnityEngine
 
 	public class Object
 	{
-		public string name;
+		string _name;
 		internal bool destroyed;
+		public string name
+		{
+			get => this is Component c ? c.gameObject.name : _name;
+			set { if (this is Component c) c.gameObject.name = value; else _name = value; }
+		}
 
 		// A destroyed object equals null, as in Unity.
 		public static bool operator ==(Object a, Object b) => ReferenceEquals(a, b) || (a is null || a.destroyed) && (b is null || b.destroyed);
@@ -93,7 +98,6 @@ namespace UnityEngine
 		internal T Add<T>(T c) where T : Component
 		{
 			c.gameObject = this;
-			c.name = name;
 			components.Add(c);
 			return c;
 		}
