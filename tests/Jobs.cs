@@ -58,9 +58,9 @@ public class Jobs
 	[Fact]
 	public void WalkAndLook()
 	{
-		Play("1 Mouse_X=1", "1 Vertical=1");
-		Near(new Vector3(3, 0, 0), Player.transform.position);
-		Near(Vector3.right, Player.transform.forward);
+		Play("1 Mouse_X=-1", "1 Vertical=1");
+		Near(new Vector3(-3, 0, 0), Player.transform.position);
+		Near(Vector3.left, Player.transform.forward);
 		float sway = Player.toolMovement.Evaluate((3f + Time.time * Player.breathSpeed) * Player.toolMovementSpeed % 1f);
 		Assert.Equal(0.8f + sway * Player.toolPosMove.y, Player.toolAnchor.localPosition.y, 3);
 		Play("1.2 Vertical=1", "0.2");
@@ -225,7 +225,7 @@ public class Jobs
 	public void PryWithTheCrowbarOncePerSecond()
 	{
 		GameObject crate = Named("Crate");
-		Play("0 Alpha2", "1 Mouse_X=1", "0 Mouse0", "0.5 Vertical=1", "0 Mouse0", "0.7");
+		Play("0 Alpha2", "0.5 Horizontal=1", "0 Mouse0", "0.6", "0.2 Mouse_X=5", "0 Mouse0", "0.5");
 		Assert.True(crate.transform.parent == null && !Tool.crowbar.particles.isPlaying);
 		Play("0 Mouse0", "0.7");
 		Assert.Equal(crate, Player.tool.gameObject);
@@ -294,6 +294,7 @@ public class Jobs
 	[Fact]
 	public void VictoryMusic()
 	{
+		Play("0");
 		MusicPlayer.PlayVictoryMusic(0f);
 		Play("3");
 		Assert.Equal(0f, ChapterOne.music.idleMusic.volume);
@@ -316,7 +317,7 @@ public class Jobs
 			}
 		}
 		Assert.Equal(new[] { "First chapter - The dawn of a journey", "Fishing in the abyss : ", "Place an object : ", "Get the crowbar : ",
-			"Congratulation !", "Second chapter - Beyond the clouds", "Throw away your craps : " }, shown.Skip(1));
+			"Congratulation !", "Second chapter - Beyond the clouds", "Throw away your craps : " }, shown);
 		Assert.True(Playing("victory"));
 	}
 
