@@ -134,10 +134,11 @@ public class Jobs
 	[Fact]
 	public void ThrowScrapAway()
 	{
-		Scrap scrap = Catch();
+		Play("1.5 Vertical=1");
+		Scrap scrap = Hold(Sources.instance.scraps[0]);
 		Play("0 Mouse1", "1");
 		Assert.IsType<Fishrod>(Player.tool);
-		Assert.True(scrap.transform.position.y < 0f && scrap.transform.parent == null);
+		Assert.True(scrap != null && scrap.transform.position.y < 0f && scrap.transform.parent == null);
 		Until(() => scrap == null);
 	}
 
@@ -167,12 +168,13 @@ public class Jobs
 	}
 
 	[Fact]
-	public void PlacingNeedsGroundAndADropableFallsStraight()
+	public void PlacingNeedsGroundWithinReachAndADropableFallsStraight()
 	{
 		Scrap barrel = Hold(Sources.instance.scraps[0]);
-		Play("0.33 Mouse_Y=-1", "0 Mouse0", "1");
+		Play("0.33 Mouse_Y=-1", "0 Mouse0", "1", "0.33 Mouse_Y=1", "1 Mouse_X=1", "1.33 Vertical=-1", "0 Mouse0", "1");
 		Assert.Equal(barrel, Player.tool);
-		Play("0 Mouse1", "1");
+		Play("0.5 Vertical=1", "0 Mouse0", "1");
+		Assert.True(barrel.transform.parent == null && barrel.transform.position.x > 2f);
 		Scrap tire = Hold(Sources.instance.scraps[1]);
 		Vector3 held = tire.transform.position;
 		Play("0 Mouse0", "1");
@@ -312,8 +314,10 @@ public class Jobs
 			for (int frame = 0; frame < Math.Max(1, (int)Math.Round(float.Parse(words[0]) * 60)); frame++)
 			{
 				Program.Step("0 " + (frame == 0 ? string.Join(" ", words.Skip(1)) : held));
-				if (ChapterOne.message.text.text != shown.LastOrDefault())
-					shown.Add(ChapterOne.message.text.text);
+				if (ChapterOne.message.text.text == shown.LastOrDefault())
+					continue;
+				shown.Add(ChapterOne.message.text.text);
+				Assert.True(shown.Last() != "Congratulation !" || Unique<SteamEngine>(MainScrap.SteamEngine).run);
 			}
 		}
 		Assert.Equal(new[] { "First chapter - The dawn of a journey", "Fishing in the abyss : ", "Place an object : ", "Get the crowbar : ",
