@@ -72,8 +72,10 @@ public static class Program
 		return $"t={F(Time.time)} pos={V(player.position)} yaw={yaw:0} tool={PlayerController.main.tool.name}"
 			+ $" rod={(rod.inUse ? "cast" : rod.failing ? "failed" : "idle")} hook={(rod.scrap != null ? rod.scrap.name : "-")}"
 			+ $" message=\"{(message.group.alpha > 0.1f ? message.text.text : "")}\" black={F(message.blackScreen.alpha)}"
+			+ $" ghosts=[{string.Join(",", Enum.GetValues<MainScrap>().Select(UniqueScrap.Get).Where(u => u.gameObject.activeSelf && !u.spawned).Select(u => u.name))}]"
 			+ $" engine={(engine.run ? "on" : "off")} propeller={F(propeller.speed)} surroundings={V(ChapterOne.environment.position)}"
-			+ $" telescope={(Render.useTelescope ? "on" : "off")} drawn={Graphics.draws.Sum(d => d.matrices.Length)} wind={V(ChapterOne.wind.position)}"
+			+ $" shake={F(Vector3.Distance(Camera.main.transform.position, player.position + Vector3.up))}"
+			+ $" telescope={(Render.useTelescope ? "on" : "off")}/{F(Tool.telescope.volume.weight)} drawn={Graphics.draws.Sum(d => d.matrices.Length)} wind={V(ChapterOne.wind.position)}"
 			+ $" music={F(ChapterOne.music.idleMusic.volume)}/{F(ChapterOne.music.victoryMusic.volume)}"
 			+ $" sounds=[{string.Join(",", Engine.Active<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name))}]"
 			+ $" scraps=[{string.Join(" ", Engine.Active<Scrap>().Where(s => s.transform.parent == null).Select(s => s.name + V(s.transform.position)))}]";

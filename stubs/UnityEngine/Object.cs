@@ -64,11 +64,9 @@ namespace UnityEngine
 		{
 			for (; t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					yield return f;
+					if (t != typeof(Behaviour) || f.Name == "enabled")
+						yield return f;
 		}
-
-		public override bool Equals(object o) => ReferenceEquals(this, o);
-		public override int GetHashCode() => base.GetHashCode();
 	}
 
 	public class GameObject : Object
@@ -188,9 +186,8 @@ namespace UnityEngine
 		internal float wake;
 	}
 
-	public class YieldInstruction { }
-	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForSeconds : YieldInstruction
+	public class WaitForEndOfFrame { }
+	public class WaitForSeconds
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
