@@ -44,15 +44,6 @@ public class Jobs
 		return scrap;
 	}
 
-	// At the north edge: cast, wait for the bite, take it in hand.
-	static Scrap Catch()
-	{
-		Play("1.5 Vertical=1", "0 Mouse0");
-		Until(() => Rod.scrap != null);
-		Play("1.5", "0 Mouse0", "0.5");
-		return (Scrap)Player.tool;
-	}
-
 	static readonly string[] toDeposit = { "1 Mouse_X=-1", "0.5 Horizontal=-1", "0.5 Vertical=1" };
 
 	[Fact]
