@@ -40,9 +40,9 @@ public static class Program
 		var keys = new List<KeyCode>();
 		foreach (string word in words.Skip(1))
 		{
-			string[] pair = word.Split('=');
-			if (pair.Length == 2 && axes.Contains(pair[0].Replace('_', ' ')))
-				held[pair[0].Replace('_', ' ')] = float.Parse(pair[1], CultureInfo.InvariantCulture);
+			string[] pair = word.Replace('_', ' ').Split('=');
+			if (pair.Length == 2 && axes.Contains(pair[0]))
+				held[pair[0]] = float.Parse(pair[1], CultureInfo.InvariantCulture);
 			else if (Enum.TryParse(word, out KeyCode key) && Enum.IsDefined(key) && !char.IsDigit(word[0]))
 				keys.Add(key);
 			else

@@ -21,7 +21,7 @@ namespace UnityEngine
 				for (int i = 0; i < 8; i++)
 				{
 					Vector3 p = m.MultiplyPoint(center + Vector3.Scale(size * 0.5f, new Vector3(i & 1, (i >> 1) & 1, (i >> 2) & 1) * 2f - Vector3.one));
-					for (int a = 0; a < 3; a++) { min[a] = System.Math.Min(min[a], p[a]); max[a] = Mathf.Max(max[a], p[a]); }
+					for (int a = 0; a < 3; a++) { min[a] = System.Math.Min(min[a], p[a]); max[a] = System.Math.Max(max[a], p[a]); }
 				}
 				return new Bounds((min + max) * 0.5f, max - min);
 			}
@@ -34,13 +34,13 @@ namespace UnityEngine
 		{
 			Bounds b = bounds;
 			Vector3 done = Vector3.zero;
-			List<Collider> others = Physics.Solids().Where(c => !c.transform.IsChildOf(mover)).ToList();
+			List<Bounds> others = Physics.Solids().Where(c => !c.transform.IsChildOf(mover)).Select(c => c.bounds).ToList();
 			for (int a = 0; a < 3; a++)
 			{
 				float d = motion[a];
-				foreach (Collider c in others)
+				foreach (Bounds o in others)
 				{
-					Bounds o = c.bounds, moved = b;
+					Bounds moved = b;
 					moved.center[a] += d;
 					if (moved.Overlaps(o))
 						d = d > 0 ? Mathf.Max(0f, o.min[a] - b.max[a]) : Mathf.Clamp(o.max[a] - b.min[a], d, 0f);
@@ -90,8 +90,7 @@ namespace UnityEngine
 		public RaycastHit[] SweepTestAll(Vector3 direction)
 		{
 			Bounds b = GetComponent<Collider>().bounds;
-			return Physics.Cast(b.center, direction.normalized, b.extents, float.PositiveInfinity, transform)
-				.Select(h => { h.point = h.collider.bounds.ClosestPoint(b.center + direction.normalized * h.distance); return h; }).ToArray();
+			return Physics.Cast(b.center, direction.normalized, b.extents, float.PositiveInfinity, transform).ToArray();
 		}
 	}
 
@@ -108,7 +107,8 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, float maxDistance) => Cast(ray.origin, ray.direction, Vector3.zero, maxDistance, null).Any();
 
-		// A box of the given half size moved from the origin along the direction, against each solid box grown by that size.
+		// A box of the given half size moved from the origin along the direction, against each solid box grown by that size;
+	// each hit's point is the nearest point of the box met.
 		internal static IEnumerable<RaycastHit> Cast(Vector3 origin, Vector3 dir, Vector3 extents, float maxDistance, Transform ignore)
 		{
 			var hits = new List<RaycastHit>();
@@ -127,11 +127,11 @@ namespace UnityEngine
 						continue;
 					}
 					float t1 = (min - origin[a]) / dir[a], t2 = (max - origin[a]) / dir[a];
-					enter = Mathf.Max(enter, System.Math.Min(t1, t2));
-					exit = System.Math.Min(exit, Mathf.Max(t1, t2));
+					enter = System.Math.Max(enter, System.Math.Min(t1, t2));
+					exit = System.Math.Min(exit, System.Math.Max(t1, t2));
 				}
 				if (enter <= exit && enter >= 0f && enter <= maxDistance)
-					hits.Add(new RaycastHit { collider = c, distance = enter, point = origin + dir * enter });
+					hits.Add(new RaycastHit { collider = c, distance = enter, point = o.ClosestPoint(origin + dir * enter) });
 			}
 			return hits.OrderBy(h => h.distance);
 		}
