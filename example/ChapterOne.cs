@@ -66,7 +66,7 @@ public static class ChapterOne
 
 		PlayerController controller = player.AddComponent<PlayerController>();
 		controller.tool = fishrod;
-		controller.moveSpeed = 0.05f;
+		controller.moveSpeed = 3f;
 		controller.yawSensibility = 1.5f;
 		controller.pitchSensibility = 1.5f;
 		controller.toolMovement = Curve(0, 0, 0.5f, 1, 1, 0);

@@ -58,6 +58,10 @@ public class Jobs
 		Assert.True(Player.transform.position.y < -1f);
 		Play("1");
 		Near(Vector3.zero, Player.transform.position);
+		Input.axes["Vertical"] = 1f;
+		for (int frame = 0; frame < 30; frame++)
+			Engine.Frame(1f / 30f);
+		Near(new Vector3(-3, 0, 0), Player.transform.position);
 	}
 
 	[Fact]
@@ -162,7 +166,9 @@ public class Jobs
 	public void PlacingNeedsGroundWithinReachAndADropableFallsStraight()
 	{
 		Scrap barrel = Hold(Sources.instance.scraps[0]);
-		Play("0.33 Mouse_Y=-1", "0 Mouse0", "1", "0.33 Mouse_Y=1", "1 Mouse_X=1", "1.33 Vertical=-1", "0 Mouse0", "1");
+		Play("0.33 Mouse_Y=-1");
+		Assert.DoesNotContain(Graphics.draws, d => d.material == Sources.instance.placementMat);
+		Play("0 Mouse0", "1", "0.33 Mouse_Y=1", "1 Mouse_X=1", "1.33 Vertical=-1", "0 Mouse0", "1");
 		Assert.Equal(barrel, Player.tool);
 		Play("0.5 Vertical=1", "0 Mouse0", "1");
 		Assert.True(barrel.transform.parent == null && barrel.transform.position.x > 2f);
@@ -271,6 +277,20 @@ public class Jobs
 		var draw = Assert.Single(Graphics.draws);
 		Assert.Equal(flock.count, draw.matrices.Length);
 		Assert.All(draw.matrices, m => Assert.True(Vector3.Distance(new Vector3(m.m03, m.m13, m.m23), flock.transform.position) < flock.areaRange * 1.2f));
+		flock.randomFactor = flock.alignmentFactor = flock.speed = 0f;
+		FieldInfo boids = typeof(BoidsManager).GetField("boids", BindingFlags.NonPublic | BindingFlags.Instance);
+		Type boid = boids.FieldType.GetElementType();
+		Array pair = Array.CreateInstance(boid, 2);
+		for (int b = 0; b < 2; b++)
+		{
+			object one = Activator.CreateInstance(boid);
+			boid.GetField("position").SetValue(one, new Vector3(3f * b, 0, 30));
+			boid.GetField("direction").SetValue(one, Vector3.up);
+			pair.SetValue(one, b);
+		}
+		boids.SetValue(flock, pair);
+		Play("2");
+		Assert.True(Vector3.Dot((Vector3)boid.GetField("direction").GetValue(pair.GetValue(0)), Vector3.left) > 0.9f);
 	}
 
 	[Fact]

@@ -51,7 +51,7 @@ public class BoidsManager : MonoBehaviour
                 Vector3 boidAvoidance = boidDiff / distance;
                 float strength = Mathf.Clamp(distance - repulsion, -1f, 1f);
 
-                newDirection += Quaternion.LookRotation(boidAvoidance-boids[b].position) * Vector3.forward * strength * repulsionFactor * distanceFactor;
+                newDirection += Quaternion.LookRotation(boidAvoidance) * Vector3.forward * strength * repulsionFactor * distanceFactor;
                 newDirection += boids[o].direction * distanceFactor * alignmentFactor;
             }
             newDirection += Random.onUnitSphere * randomFactor;  //Add a litle bit of random

@@ -68,7 +68,7 @@ public class PlayerController : MonoBehaviour
 
     private void Update() {
         GetInputs();
-        Vector3 movement = (transform.forward * move.y + transform.right * move.x + Vector3.down*0.2f);
+        Vector3 movement = ((transform.forward * move.y + transform.right * move.x) * Time.deltaTime + Vector3.down*0.2f);
         chara.Move(movement);
         chara.transform.localEulerAngles = Vector3.up * yaw;
 

@@ -66,7 +66,7 @@ public class Scrap : Tool
 			Vector3 pos;
 			Quaternion rot;
 			ProjectResult result = Project(out pos, out rot);
-			if (!canPlaceUnique)
+			if (result != ProjectResult.Nothing && !canPlaceUnique)
 			{
                 Render.renders.Push(new Render.RenderInfo(mesh, pos, rot, Sources.instance.placementMat));
 			}
