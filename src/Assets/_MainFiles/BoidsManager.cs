@@ -36,7 +36,6 @@ public class BoidsManager : MonoBehaviour
     }
     private void Update() {
         for (int b = 0; b < boids.Length; b++) {
-            Boid boid = boids[b];
             Vector3 newDirection = Vector3.zero;
 
             int influenceCount = 0;
