@@ -45,7 +45,7 @@ public class Render : MonoBehaviour
         Render.trauma += trauma;
     }
     public static void ApplyCamerShake(float trauma, float delay) {
-        main.StartCoroutine(main.DelayTrauma(trauma, delay)) ;
+        main.StartCoroutine(main.DelayTrauma(trauma, delay));
     }
     public IEnumerator DelayTrauma(float trauma, float delay) {
         yield return new WaitForSeconds(delay);

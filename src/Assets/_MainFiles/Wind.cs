@@ -18,7 +18,7 @@ public class Wind : MonoBehaviour
 
         localDirection = Vector3.Slerp(localDirection, 
             Vector3.Slerp(globalDirection, NoiseDir(sample), globalFactor),
-            turbulencesFactor); ;
+            turbulencesFactor);
         Debug.DrawRay(transform.position, NoiseDir(sample)*3f);
 
         transform.position += localDirection* speed* Time.deltaTime;
