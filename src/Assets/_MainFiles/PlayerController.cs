@@ -167,11 +167,11 @@ public class PlayerController : MonoBehaviour
         float t = 0f;
         while (t < 1f) {
 
-            float effectiveDistance = t + Time.deltaTime * assignMovementSpeed;
+            float nextT = t + Time.deltaTime * assignMovementSpeed;
 
             toolAssignOffset = assignToolCurve.Evaluate(t);
 
-            if (t < 0.5f && effectiveDistance > 0.5f) {
+            if (t < 0.5f && nextT > 0.5f) {
                 tool.actif = false;
                 tool = newTool;
                 tool.transform.SetParent((tool is Scrap) ? scrapAnchor : toolAnchor);
@@ -179,7 +179,7 @@ public class PlayerController : MonoBehaviour
                 tool.transform.localRotation = Quaternion.identity;
                 tool.actif = true;
             }
-            t = effectiveDistance;
+            t = nextT;
             yield return new WaitForEndOfFrame();
         }
 
