@@ -1,4 +1,4 @@
-// The start: lays the chapter-one scene, then runs the frames that each typed step asks for and prints the game's state.
+// Lays the chapter-one scene, then runs the frames that each typed step asks for and prints the game's state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// One test a job of ../shared/jobs.md, then the rules they rest on, each played on a fresh chapter-one scene.
+// One test for each thing the game does, then the rules they rest on, each played on a fresh chapter-one scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
